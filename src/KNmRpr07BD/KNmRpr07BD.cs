@@ -297,13 +297,13 @@ namespace KNmRpr07BD
             {
                 p_data_out = 0;
                 p_txtError = cwe.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException toe)
             {
                 p_data_out = 0;
                 p_txtError = toe.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

@@ -40,13 +40,17 @@ namespace KNmRpr07BD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_DevuelveElUsuarioYRechazaUnoVacio()
+        public void ProgramLogin_DevuelveElUsuarioYRechazaUnoVacioOSinSesion()
         {
             using (KNmRpr07 kactus = Conectar())
             {
                 Assert.Equal("ana", ((object[])datosOut)[0]);
 
                 Assert.Equal(1, kactus.ProgramLogin(new object[] { "" }, out datosOut, out error));
+                Assert.NotEmpty(error);
+
+                servidor.Reiniciar();
+                Assert.Equal(1, kactus.ProgramLogin(new object[] { "ana" }, out datosOut, out error));
                 Assert.NotEmpty(error);
             }
         }
