@@ -22,24 +22,24 @@ namespace KNmRpr07BD
             private Object g_data_in;
             private Object g_data_out;
             private string g_Txterror;
-            private string g_valueA;
-            private string g_valueB;
+            private string g_hostPuerto;
+            private string g_servicio;
 
           
             private void InicializaServer()
             {
-                Set_Appserver(g_valueA, g_valueB);
+                Set_Appserver(g_hostPuerto, g_servicio);
                 if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 {
                     throw new COMException(g_Txterror);
                 }
             }
 
-            public void Set_Appserver(string valueA, string valueB)
+            public void Set_Appserver(string hostPuerto, string servicio)
             {
-                g_valueA = valueA;
-                g_valueB = valueB;
-            com = new ServiceWrapper<IKNmRpr07WCF>(valueA, valueB).Channel;
+                g_hostPuerto = hostPuerto;
+                g_servicio = servicio;
+            com = new ServiceWrapper<IKNmRpr07WCF>(hostPuerto, servicio).Channel;
         }
         #region IAppServer Members
 

@@ -6,7 +6,7 @@ namespace KNmRpr07BD
     [Guid("7E7979E3-972B-4DB5-8B66-EB3DD5066486")]
     public interface IProgramGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string hostPuerto, string servicio);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
