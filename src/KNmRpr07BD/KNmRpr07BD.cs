@@ -428,9 +428,7 @@ namespace KNmRpr07BD
             try
             {
                 Object[] arrDatos = (System.Object[])pDataIN;
-                int loRetorno = com.GenerarRMT(arrDatos);
-
-                return loRetorno;
+                return com.GenerarRMT(arrDatos);
             }
             catch (FaultException fwe)
             {
