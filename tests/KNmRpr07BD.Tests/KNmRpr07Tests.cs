@@ -4,16 +4,18 @@ using Xunit;
 
 namespace KNmRpr07BD.Tests
 {
-    public class KNmRpr07Tests : IClassFixture<Servidor>
+    // Cada prueba abre su propio servidor: el TcpChannelListener de Mono puede perder una
+    // conexion nueva mientras cierra la sesion de una prueba anterior.
+    public class KNmRpr07Tests : IDisposable
     {
-        private Servidor servidor;
+        private Servidor servidor = new Servidor();
         private object ownerData;
         private object datosOut;
         private string error;
 
-        public KNmRpr07Tests(Servidor servidor)
+        public void Dispose()
         {
-            this.servidor = servidor;
+            servidor.Dispose();
         }
 
         private KNmRpr07 Conectar()
